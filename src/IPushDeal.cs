@@ -1,0 +1,7 @@
+namespace Raldatro.Framework.Queuing
+{
+    public interface IPushDeal<TData>
+    {
+        void Execute(TData data);
+    }
+}
