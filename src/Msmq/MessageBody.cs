@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using Signed.ServiceStack.Text;
+using ServiceStack.Text;
 
 namespace Raldatro.Framework.Queuing.Msmq
 {

@@ -1,7 +1,8 @@
 using Raldatro.Framework.Configuration;
-using Signed.ServiceStack.Text;
+using ServiceStack.Text;
 using System;
 using System.Messaging;
+using Config = Raldatro.Framework.Configuration.Config;
 
 namespace Raldatro.Framework.Queuing.Msmq
 {

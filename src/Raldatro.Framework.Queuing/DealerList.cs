@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using Signed.ServiceStack.Text;
+using ServiceStack.Text;
 
 namespace Raldatro.Framework.Queuing
 {

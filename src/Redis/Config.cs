@@ -1,5 +1,5 @@
 using Raldatro.Framework.Configuration;
-using Signed.ServiceStack.Redis;
+using ServiceStack.Redis;
 using System;
 using System.Collections.Generic;
 

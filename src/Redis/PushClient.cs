@@ -1,5 +1,5 @@
 using Raldatro.Framework.Configuration;
-using Signed.ServiceStack.Redis;
+using ServiceStack.Redis;
 using System;
 
 namespace Raldatro.Framework.Queuing.Redis
@@ -20,10 +20,10 @@ namespace Raldatro.Framework.Queuing.Redis
             if (item == null) return;
             var data = new PushData();
             data.Type = typeof(T).FullName;
-            data.Body = Signed.ServiceStack.Text.JsonSerializer.SerializeToString(item);
+            data.Body = ServiceStack.Text.JsonSerializer.SerializeToString(item);
             using (IRedisClient client = ClientManager.GetClient())
             {
-                client.PrependItemToList(this.Key, Signed.ServiceStack.Text.JsonSerializer.SerializeToString(data));
+                client.PrependItemToList(this.Key, ServiceStack.Text.JsonSerializer.SerializeToString(data));
             }
         }
 
@@ -32,10 +32,10 @@ namespace Raldatro.Framework.Queuing.Redis
             if (item == null) return;
             var data = new PushData();
             data.Type = typeof(T).FullName;
-            data.Body = Signed.ServiceStack.Text.JsonSerializer.SerializeToString(item);
+            data.Body = ServiceStack.Text.JsonSerializer.SerializeToString(item);
             using (IRedisClient client = ClientManager.GetClient())
             {
-                client.PushItemToList(this.Key, Signed.ServiceStack.Text.JsonSerializer.SerializeToString(data));
+                client.PushItemToList(this.Key, ServiceStack.Text.JsonSerializer.SerializeToString(data));
             }
         }
     }

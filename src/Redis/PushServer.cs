@@ -1,6 +1,6 @@
 using Raldatro.Framework.Configuration;
-using Signed.ServiceStack.Redis;
-using Signed.ServiceStack.Text;
+using ServiceStack.Redis;
+using ServiceStack.Text;
 using System;
 using System.Threading;
 

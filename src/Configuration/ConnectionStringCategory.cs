@@ -1,0 +1,7 @@
+namespace Raldatro.Framework.Configuration
+{
+    public enum ConnectionStringCategory
+    {
+        Queue
+    }
+}
