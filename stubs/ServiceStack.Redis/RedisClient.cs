@@ -6,18 +6,21 @@ namespace ServiceStack.Redis
 {
     public class PooledRedisClientManager
     {
-        private FreeRedis.RedisClient Redis { get; set; }
+        private string Host { get; set; }
         /// <summary>
-        /// hosts are "host:port"; commands go to the first (FreeRedis keeps the connection pool),
-        /// with no receive timeout, so that BRPOP with no timeout waits until an item comes.
+        /// hosts are "host:port"; commands go to the first.
         /// </summary>
         public PooledRedisClientManager(params string[] hosts)
         {
-            this.Redis = new FreeRedis.RedisClient(hosts[0] + ",receiveTimeout=0");
+            this.Host = hosts[0];
         }
+        /// <summary>
+        /// A FreeRedis client of its own, disposed with it: a FreeRedis client left open keeps a foreground
+        /// thread, and so the process, alive for minutes. No receive timeout, so that BRPOP can wait for ever.
+        /// </summary>
         public IRedisClient GetClient()
         {
-            return new RedisClient(this.Redis);
+            return new RedisClient(new FreeRedis.RedisClient(this.Host + ",receiveTimeout=0"));
         }
     }
     public interface IRedisClient : System.IDisposable
@@ -61,6 +64,7 @@ namespace ServiceStack.Redis
         }
         public void Dispose()
         {
+            this.Redis.Dispose();
         }
     }
     public class RedisTypedClient<T>
