@@ -1,6 +1,7 @@
 // Stand-in for ServiceStack.Redis, which NuGet does not serve: only the members that src/Redis/ calls,
 // each one Redis command handed on to the FreeRedis client and a real Redis server.
 using ServiceStack.Text;
+using System;
 
 namespace ServiceStack.Redis
 {
@@ -23,12 +24,12 @@ namespace ServiceStack.Redis
             return new RedisClient(new FreeRedis.RedisClient(this.Host + ",receiveTimeout=0"));
         }
     }
-    public interface IRedisClient : System.IDisposable
+    public interface IRedisClient : IDisposable
     {
         void PrependItemToList(string listId, string value);
         void PushItemToList(string listId, string value);
         long GetListCount(string listId);
-        string BlockingPopItemFromList(string listId, System.TimeSpan? timeOut);
+        string BlockingPopItemFromList(string listId, TimeSpan? timeOut);
         RedisTypedClient<T> GetTypedClient<T>();
     }
     internal class RedisClient : IRedisClient
@@ -53,9 +54,9 @@ namespace ServiceStack.Redis
         /// <summary>
         /// BRPOP: null waits for ever (0); a wait is rounded up to whole seconds, so one under a second never becomes 0.
         /// </summary>
-        public string BlockingPopItemFromList(string listId, System.TimeSpan? timeOut)
+        public string BlockingPopItemFromList(string listId, TimeSpan? timeOut)
         {
-            var seconds = timeOut.HasValue ? (int)System.Math.Ceiling(timeOut.Value.TotalSeconds) : 0;
+            var seconds = timeOut.HasValue ? (int)Math.Ceiling(timeOut.Value.TotalSeconds) : 0;
             return this.Redis.BRPop(listId, seconds);
         }
         public RedisTypedClient<T> GetTypedClient<T>()
