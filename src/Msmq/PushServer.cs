@@ -32,7 +32,7 @@ namespace Raldatro.Framework.Queuing.Msmq
             }
             else
             {
-                MQ.BeginReceive();
+                MQ.BeginReceive(TimeSpan.FromSeconds(1));
             }
         }
         private void MQ_ReceiveCompleted(object sender, ReceiveCompletedEventArgs e)
@@ -110,21 +110,14 @@ namespace Raldatro.Framework.Queuing.Msmq
             while (this.IsStart)
             {
                 Message msg = null;
-                if (Timeover > 0)
+                try
                 {
-                    try
-                    {
-                        msg = MQ.Receive(TimeSpan.FromMilliseconds(Timeover));
-                    }
-                    catch (MessageQueueException exe)
-                    {
-                        if (exe.MessageQueueErrorCode != MessageQueueErrorCode.IOTimeout) throw;
-                        continue;
-                    }
+                    msg = MQ.Receive(TimeSpan.FromMilliseconds(Timeover > 0 ? Timeover : 1000));
                 }
-                else
+                catch (MessageQueueException exe)
                 {
-                    msg = MQ.Receive();
+                    if (exe.MessageQueueErrorCode != MessageQueueErrorCode.IOTimeout) throw;
+                    continue;
                 }
                 var body = MessageBody.Parse(msg.Body as string);
                 try

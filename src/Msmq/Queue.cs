@@ -13,7 +13,7 @@ namespace Raldatro.Framework.Queuing.Msmq
         public Queue(ConnectionString connectionString)
         {
             var origin = connectionString.DataSource.Origin;
-            if (!MessageQueue.Exists(origin))
+            if (origin.ToLower().IndexOf("formatname:direct") == -1 && !MessageQueue.Exists(origin))
             {
                 MessageQueue.Create(origin);
             }

@@ -28,15 +28,15 @@ namespace Raldatro.Framework.Queuing.Redis
             {
                 using (IRedisClient client = ClientManager.GetClient())
                 {
-                    TimeSpan? timeout = null;
-                    if (Timeover > 0) timeout = TimeSpan.FromMilliseconds(Timeover);
-                    var obj = client.BlockingPopItemFromList(this.Key, timeout);
-                    if (obj == null)
-                    {
-                        continue;
-                    }
                     try
                     {
+                        TimeSpan? timeout = TimeSpan.FromSeconds(1);
+                        if (Timeover > 0) timeout = TimeSpan.FromMilliseconds(Timeover);
+                        var obj = client.BlockingPopItemFromList(this.Key, timeout);
+                        if (obj == null)
+                        {
+                            continue;
+                        }
                         var pushData = JsonSerializer.DeserializeFromString<PushData>(obj);
                         this.Dealers.Execute(pushData.Body, pushData.Type);
                     }

@@ -18,8 +18,12 @@ namespace System.Messaging
         {
             this.Messages = Queues.GetOrAdd(path, key => new List<Message>());
         }
+        /// <summary>
+        /// As in MSMQ, a format name cannot be looked up.
+        /// </summary>
         public static bool Exists(string path)
         {
+            if (path.StartsWith("FormatName:", StringComparison.OrdinalIgnoreCase)) throw new InvalidOperationException("Exists takes a path, not a format name: " + path);
             return Queues.ContainsKey(path);
         }
         public static MessageQueue Create(string path)

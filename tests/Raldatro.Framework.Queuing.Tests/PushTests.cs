@@ -17,7 +17,8 @@ namespace Raldatro.Framework.Queuing.Tests
         }
 
         /// <summary>
-        /// Send in order, SendFirst ahead of what waits, a deal's exception to OnError, HasData, and no delivery after Stop.
+        /// Send in order, SendFirst ahead of what waits, a deal's exception to OnError, HasData,
+        /// and no delivery after Stop, also while it waits with no Timeover.
         /// </summary>
         private void RunPush(IPushServer server, IPushClient client)
         {
@@ -36,6 +37,8 @@ namespace Raldatro.Framework.Queuing.Tests
             Assert.Equal(new[] { "first", "a", "b" }, this.Received);
             Assert.IsType<InvalidOperationException>(Assert.Single(errors));
             Assert.False(server.HasData());
+            server.Timeover = 0;
+            Thread.Sleep(1500);
             server.Stop();
             Thread.Sleep(1500);
             client.Send(new Note { Text = "late" });
@@ -61,6 +64,13 @@ namespace Raldatro.Framework.Queuing.Tests
         {
             new FreeRedis.RedisClient("127.0.0.1:6379").Del("Queue:redis-push");
             this.RunPush(Factory.CreateServer("redis-push", Factory.PushDriver.Redis), Factory.CreateClient("redis-push", Factory.PushDriver.Redis));
+            // no Redis at redis-down's port: the failed pop goes to OnError
+            var down = Factory.CreateServer("redis-down", Factory.PushDriver.Redis);
+            var errors = new ConcurrentQueue<Exception>();
+            down.OnError += errors.Enqueue;
+            down.Start();
+            Assert.True(SpinWait.SpinUntil(() => !errors.IsEmpty, 10000));
+            down.Stop();
         }
     }
 }

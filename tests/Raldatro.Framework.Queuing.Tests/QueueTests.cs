@@ -43,6 +43,8 @@ namespace Raldatro.Framework.Queuing.Tests
         {
             // Msmq.Queue.Length only peeks: 1 while any message waits
             RunQueue(Assert.IsType<Msmq.Queue<MsmqNote>>(Factory.Create<MsmqNote>()), Factory.Create<MsmqNote>(), 1);
+            // a direct format name, as the push classes take, is opened without the existence check
+            new Msmq.Queue<MsmqNote>(Config.GetConnectionString("msmq-thread", 0));
         }
 
         [Fact]
