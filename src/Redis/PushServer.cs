@@ -30,7 +30,7 @@ namespace Raldatro.Framework.Queuing.Redis
                 {
                     try
                     {
-                        TimeSpan? timeout = TimeSpan.FromSeconds(1);
+                        TimeSpan timeout = TimeSpan.FromSeconds(1);
                         if (Timeover > 0) timeout = TimeSpan.FromMilliseconds(Timeover);
                         var obj = client.BlockingPopItemFromList(this.Key, timeout);
                         if (obj == null)
