@@ -25,7 +25,7 @@ namespace Raldatro.Framework.Queuing.Redis
             var datasource = new List<string>();
             foreach (var item in Raldatro.Framework.Configuration.Config.GetConnectionString(ConnectionStringCategory.Queue, type, 6379).DataSource)
             {
-                datasource.Add(item.ToString());
+                datasource.Add(item);
             }
             var manager = new PooledRedisClientManager(datasource.ToArray());
             lock (this.Servers)
@@ -48,7 +48,7 @@ namespace Raldatro.Framework.Queuing.Redis
             var datasource = new List<string>();
             foreach (var item in connectionString.DataSource)
             {
-                datasource.Add(item.ToString());
+                datasource.Add(item);
             }
             var manager = new PooledRedisClientManager(datasource.ToArray());
             lock (this.Servers)
