@@ -40,10 +40,10 @@ namespace Raldatro.Framework.Queuing.Redis
         }
         public PooledRedisClientManager GetManager(ConnectionString connectionString)
         {
-            var fullName = connectionString.Name;
-            if (this.Servers.ContainsKey(fullName))
+            var name = connectionString.Name;
+            if (this.Servers.ContainsKey(name))
             {
-                return this.Servers[fullName];
+                return this.Servers[name];
             }
             var datasource = new List<string>();
             foreach (var item in connectionString.DataSource)
@@ -53,11 +53,11 @@ namespace Raldatro.Framework.Queuing.Redis
             var manager = new PooledRedisClientManager(datasource.ToArray());
             lock (this.Servers)
             {
-                if (this.Servers.ContainsKey(fullName))
+                if (this.Servers.ContainsKey(name))
                 {
-                    return this.Servers[fullName];
+                    return this.Servers[name];
                 }
-                this.Servers.Add(fullName, manager);
+                this.Servers.Add(name, manager);
                 return manager;
             }
         }
